@@ -110,7 +110,7 @@ namespace Plugin
                 .Enrich.WithProperty("ReleaseVersion", Consts.ReleaseVersion)
                 .Enrich.WithProperty("ReleaseType", Consts.ReleaseType)
                 .WriteTo.Sentry(item => {
-                    item.Dsn = Consts.SentryDsn;
+                    item.Dsn = Environment.GetEnvironmentVariable("SENTRY_DSN") ?? Consts.SentryDsn;
                     // Lets Sentry attach user-identifying data to events.
                     item.SendDefaultPii = true;
                     item.StackTraceMode = StackTraceMode.Enhanced;
