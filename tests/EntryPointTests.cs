@@ -60,9 +60,10 @@ public sealed class EntryPointTests : IDisposable
             Log.Warning("w");
             Log.Error("e");
             Log.Error(new InvalidOperationException("x"), "ex");
-            Log.Fatal("f");
+            Log.Fatal(new InvalidOperationException("y"), "f");
             Assert.Equal(
-                new[] { "Info i", "Warn w", "Error e", "Error ex System.InvalidOperationException: x", "Warn f" },
+                new[] { "Info i", "Warn w", "Error e", "Error ex System.InvalidOperationException: x",
+                    "Error f System.InvalidOperationException: y" },
                 Lines.Skip(before));
         }
     }

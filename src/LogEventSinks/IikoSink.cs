@@ -19,14 +19,14 @@ namespace Plugin.LogEventSinks
             // A null format provider leaves rendering to the current culture.
             var message = logEvent.RenderMessage(_formatProvider);
 
-            // Only Error events carry the exception to the terminal log.
-            if (logEvent.Level == LogEventLevel.Error && logEvent.Exception != null)
+            // Only Error and Fatal events carry the exception to the terminal log.
+            if (logEvent.Level >= LogEventLevel.Error && logEvent.Exception != null)
             {
                 PluginContext.Log.Error(message, logEvent.Exception);
                 return;
             }
 
-            if (logEvent.Level == LogEventLevel.Error)
+            if (logEvent.Level >= LogEventLevel.Error)
             {
                 PluginContext.Log.Error(message);
                 return;
@@ -38,7 +38,7 @@ namespace Plugin.LogEventSinks
                 return;
             }
 
-            // Every level not matched above, including Debug, Verbose and Fatal, is logged as a
+            // Every level not matched above, including Debug and Verbose, is logged as a
             // warning.
             PluginContext.Log.Warn(message);
         }
