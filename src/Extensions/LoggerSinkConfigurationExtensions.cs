@@ -3,7 +3,6 @@ using Serilog;
 using Serilog.Events;
 using System;
 using Plugin.LogEventSinks;
-using IFormatProvider = System.IFormatProvider;
 
 namespace Plugin.Extensions
 {

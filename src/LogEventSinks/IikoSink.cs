@@ -1,8 +1,7 @@
 using Serilog.Core;
 using Serilog.Events;
-using IFormatProvider = System.IFormatProvider;
+using System;
 using Resto.Front.Api;
-using PluginContext = Resto.Front.Api.PluginContext;
 
 namespace Plugin.LogEventSinks
 {
